@@ -1,0 +1,6 @@
+namespace Passcrate
+{
+    public partial class App
+    {
+    }
+}
