@@ -75,7 +75,10 @@ namespace Passcrate
 
                                 FileData fData = new FileData(data.Salt, cipherBytes, data.IV);
                                 if (!FileHandler.Append(MPFilePath, fData))
+                                {
+                                    breakExecution = true;
                                     throw new Exception("Failed to update master password file");
+                                }
                             }
                         }
                     }

@@ -29,6 +29,7 @@ namespace Passcrate
 			EncryptDecrypt.Delegate = SetMessage;
 
             lblLoginMsg.Content = "";
+            _breakExecution = false;
 			String hashOfInput = EncryptDecrypt.ComputeHash(txtPassword.Password);
 
             if (_breakExecution) //failed to compute hash

@@ -132,6 +132,7 @@ namespace Passcrate
             try
             {
                 lblMessage.Content = "";
+                _breakExecution = false;
                 String tempAccountName = cbPw.SelectedItem.ToString();  // Possible NullException.
 
                 // This depends on cbPw.Items and _accounts sharing the same order.
@@ -183,6 +184,7 @@ namespace Passcrate
             try
             {
                 lblMessage.Content = "";
+                _breakExecution = false;
 
                 if (txtName.Text.Length > 0 && txtPassword.Password.Length > 0)
                 {
@@ -243,6 +245,7 @@ namespace Passcrate
             try
             {
                 lblMessage.Content = "";
+                _breakExecution = false;
                 Edit frm = new Edit(cbPw.SelectedItem.ToString());  // Possible NullException.
                 frm.ShowDialog();
 

@@ -40,6 +40,7 @@ namespace Passcrate
         private void btnSet_Click(object sender, RoutedEventArgs e)
         {
             lblMPMessage.Content = "";
+            _breakExecution = false;
 
             String password = txtSetMP.Password;
             String passwordCompare = txtConfirmMP.Password;

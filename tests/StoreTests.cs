@@ -35,6 +35,10 @@ namespace Security.Tests
 			EncryptDecrypt.EncryptMasterPassword(hash);
 			Assert.Equal("", EncryptDecrypt.DecryptMasterPassword(hash));
 			Assert.Equal(Tuple.Create(true, "Corrupt master password file"), _messages.Last());
+
+			Directory.Delete(Path.GetDirectoryName(EncryptDecrypt.MPFilePath), true);
+			EncryptDecrypt.EncryptMasterPassword(hash);
+			Assert.Equal(Tuple.Create(true, "Failed to update master password file"), _messages.Last());
 		}
 
 		[Fact]
