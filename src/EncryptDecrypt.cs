@@ -97,7 +97,7 @@ namespace Passcrate
             try
             {
                 List<FileData> data = FileHandler.Read(MPFilePath);
-                if (data.Count != 1)                                            // If not exactly one entry
+                if (data == null || data.Count != 1)                            // If unreadable or not exactly one entry
                 {
                     breakExecution = true;
                     throw new Exception("Corrupt master password file");
@@ -220,6 +220,12 @@ namespace Passcrate
 		{
             List<FileData> fileData = FileHandler.Read(DBFilePath);
             List<string> result = new List<String>();
+
+            if (fileData == null)
+            {
+                Delegate(false, "Failed to read accounts");
+                return result;
+            }
 
             foreach (FileData data in fileData)
             {

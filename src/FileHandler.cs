@@ -47,7 +47,7 @@ namespace Passcrate
 			}
 			catch (Exception)
 			{
-				result.Clear();
+				result = null;
 			}
 			return result;
 		}

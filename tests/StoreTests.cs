@@ -88,14 +88,15 @@ namespace Security.Tests
 		}
 
 		[Fact]
-		public void ReadOfMissingOrCutOffFileIsEmpty()
+		public void ReadOfMissingOrCutOffFileFails()
 		{
-			Assert.Empty(FileHandler.Read(EncryptDecrypt.DBFilePath));
+			Assert.Null(FileHandler.Read(EncryptDecrypt.DBFilePath));
 
 			EncryptDecrypt.EncryptAccount("mail\tsecret");
 			byte[] bytes = File.ReadAllBytes(EncryptDecrypt.DBFilePath);
 			File.WriteAllBytes(EncryptDecrypt.DBFilePath, bytes.Take(bytes.Length / 2).ToArray());
-			Assert.Empty(FileHandler.Read(EncryptDecrypt.DBFilePath));
+			Assert.Empty(EncryptDecrypt.DecryptAllAccounts());
+			Assert.Equal(Tuple.Create(false, "Failed to read accounts"), _messages.Single());
 		}
 	}
 }
