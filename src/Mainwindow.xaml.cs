@@ -122,7 +122,7 @@ namespace Passcrate
 
         private void tileExit_Click(object sender, RoutedEventArgs e)
         {
-            Environment.Exit(0);
+            Close();
         }
         #endregion
 
