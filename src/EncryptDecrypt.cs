@@ -180,6 +180,11 @@ namespace Passcrate
 		public static void EncryptAllAccounts(List<String> lines)
 		{
 			FileHandler.Delete(DBFilePath);
+			if (DBFileExist())
+			{
+				Delegate(true, "Failed to update file");
+				return;
+			}
 			foreach(String s in lines)
 			{
 				if(!EncryptAccount(s))

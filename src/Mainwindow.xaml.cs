@@ -151,6 +151,7 @@ namespace Passcrate
 
                 if (_breakExecution)
                 {
+                    _accounts.Insert(cbPw.SelectedIndex, accountToDelete);
                     FileHandler.Delete(EncryptDecrypt.DBFilePath);
                     return;
                 }
