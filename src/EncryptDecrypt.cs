@@ -59,7 +59,7 @@ namespace Passcrate
                     FileData data = new FileData(GenerateRandomBytes(sizeof(ulong)), Encoding.UTF8.GetBytes(hashedMasterPassword), GenerateRandomBytes(16));
 
                     // Key derivation
-                    byte[] key = new Rfc2898DeriveBytes(hashedMasterPassword, data.Salt, _iterations).GetBytes(32);
+                    byte[] key = new Rfc2898DeriveBytes(hashedMasterPassword, data.Salt, _iterations).GetBytes(_keySize / 8);
                     cipher.Mode = CipherMode.CBC;
                     using (ICryptoTransform enc = cipher.CreateEncryptor(key, data.IV))
                     {
@@ -104,7 +104,7 @@ namespace Passcrate
                 }
 
                 // Key derivation
-                byte[] key = new Rfc2898DeriveBytes(input, data[0].Salt, _iterations).GetBytes(32);
+                byte[] key = new Rfc2898DeriveBytes(input, data[0].Salt, _iterations).GetBytes(_keySize / 8);
 
                 using (RijndaelManaged cipher = new RijndaelManaged()) 
                 {
@@ -146,7 +146,7 @@ namespace Passcrate
                     FileData data = new FileData(GenerateRandomBytes(sizeof(ulong)), Encoding.UTF8.GetBytes(plainText), GenerateRandomBytes(16));
 
                     // Key derivation
-                    byte[] key = new Rfc2898DeriveBytes(Key, data.Salt, _iterations).GetBytes(32);
+                    byte[] key = new Rfc2898DeriveBytes(Key, data.Salt, _iterations).GetBytes(_keySize / 8);
                     cipher.Mode = CipherMode.CBC;
                     using (ICryptoTransform enc = cipher.CreateEncryptor(key, data.IV))
                     {
@@ -196,7 +196,7 @@ namespace Passcrate
 			try
             {
                 // Key derivation
-                byte[] key = new Rfc2898DeriveBytes(Key, data.Salt, _iterations).GetBytes(32);
+                byte[] key = new Rfc2898DeriveBytes(Key, data.Salt, _iterations).GetBytes(_keySize / 8);
                 using (RijndaelManaged cipher = new RijndaelManaged())
                 {
                     cipher.Mode = CipherMode.CBC;
