@@ -171,9 +171,8 @@ namespace Passcrate
             }
             catch (Exception e)
 			{
-                bool breakExecution = result;
-                string str = !breakExecution ? e.Message : "Encryption failed";
-				Delegate(true, str);
+                string message = result ? "Encryption failed" : e.Message;
+				Delegate(true, message);
 			}
 			return result;
 		}

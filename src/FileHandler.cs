@@ -27,19 +27,13 @@ namespace Passcrate
                         FileData data = new FileData();
 
                         int saltCount = br.ReadInt32();
-                        byte[] salt = new byte[saltCount];
-                        salt = br.ReadBytes(saltCount);
-                        data.Salt = salt;
+                        data.Salt = br.ReadBytes(saltCount);
 
                         int cipherCount = br.ReadInt32();
-                        byte[] cipher = new byte[cipherCount];
-                        cipher = br.ReadBytes(cipherCount);
-                        data.Cipher = cipher;
+                        data.Cipher = br.ReadBytes(cipherCount);
 
                         int IVCount = br.ReadInt32();
-                        byte[] iv = new byte[IVCount];
-                        iv = br.ReadBytes(IVCount);
-                        data.IV = iv;
+                        data.IV = br.ReadBytes(IVCount);
 
                         result.Add(data);
                     }

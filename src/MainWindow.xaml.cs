@@ -388,7 +388,7 @@ namespace Passcrate
             // With no accounts the text is empty and no message is shown.
             if( text.Length > 0 )
             {
-              MessageBoxResult result = MessageBox.Show("Name and passwords of all accounts are now available on the clipboard", "PassCrate", MessageBoxButton.OK , MessageBoxImage.Asterisk);
+              MessageBox.Show("Name and passwords of all accounts are now available on the clipboard", "PassCrate", MessageBoxButton.OK , MessageBoxImage.Asterisk);
             }
         }
 
