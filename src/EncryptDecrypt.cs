@@ -86,8 +86,8 @@ namespace Passcrate
             }
             catch (Exception e)
             {
-                string str = breakExecution ? e.Message : "Please try again..";
-                Delegate(breakExecution, str);
+                string message = breakExecution ? e.Message : "Please try again..";
+                Delegate(breakExecution, message);
             }
         }
         public static string DecryptMasterPassword(string input)                // Decrypts the master password
@@ -127,8 +127,8 @@ namespace Passcrate
             }
             catch (Exception e)
             {
-                string str = breakExecution ? e.Message : "Login failed. Invalid password";
-                Delegate(breakExecution, str);
+                string message = breakExecution ? e.Message : "Login failed. Invalid password";
+                Delegate(breakExecution, message);
             }
             return masterPassword;
         }
@@ -233,14 +233,14 @@ namespace Passcrate
 
             foreach (FileData data in fileData)
             {
-				String temp = DecryptAccount(data);
-				if(temp.Length == 0)
+				String line = DecryptAccount(data);
+				if(line.Length == 0)
 				{
 					Delegate(true, "Decryption failed");
 					result.Clear();
 					break;
 				}
-				result.Add(temp);
+				result.Add(line);
 			}
             return result;
 		}

@@ -338,30 +338,30 @@ namespace Passcrate
 
         private void btnEdit_ToolTipOpening(object sender, ToolTipEventArgs e)
         {
-            Button temp = sender as Button;
-            String temp2 = "";
+            Button button = sender as Button;
+            String accountName = "";
 
             // The name is read only when items exist, so an empty list gives a tooltip with no
             // name.
             if (cbPw.Items.Count > 0)
             {
-                temp2 = cbPw.SelectedItem.ToString();
+                accountName = cbPw.SelectedItem.ToString();
             }
            
-            temp.ToolTip = "Edit account " + temp2;
+            button.ToolTip = "Edit account " + accountName;
         }
 
         private void btnDelete_ToolTipOpening(object sender, ToolTipEventArgs e)
         {
-            Button temp = sender as Button;
-            String temp2 = "";
+            Button button = sender as Button;
+            String accountName = "";
 
             if (cbPw.Items.Count > 0)
             {
-                temp2 = cbPw.SelectedItem.ToString();
+                accountName = cbPw.SelectedItem.ToString();
             }
             
-            temp.ToolTip = "Delete account " + temp2;
+            button.ToolTip = "Delete account " + accountName;
         }
         #endregion
 
